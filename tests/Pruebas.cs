@@ -1,0 +1,68 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+// Each test runs the built Programa.exe under mono, as a user does, with its own HOME and
+// machine registry, and recording stand-in browsers registered where the case needs them.
+public class Pruebas
+{
+    readonly string home = Carpeta(), maquina = Carpeta();
+
+    string Usuario { get { return Path.Combine(home, ".mono/registry/CurrentUser"); } }
+
+    static string Carpeta()
+    {
+        string carpeta = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Directory.CreateDirectory(carpeta);
+        return carpeta;
+    }
+
+    // Writes a stand-in browser that records its arguments in <its path>.args, and registers it
+    // for eje under the hive folder colmena.
+    string Registrar(string colmena, string eje)
+    {
+        string ruta = Path.Combine(home, Path.GetRandomFileName());
+        File.WriteAllText(ruta, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.tmp\" && mv \"$0.tmp\" \"$0.args\"\n");
+        Process.Start("chmod", "+x " + ruta).WaitForExit();
+        string clave = Path.Combine(colmena, "software/microsoft/windows/currentversion/app paths/" + eje);
+        Directory.CreateDirectory(clave);
+        File.WriteAllText(Path.Combine(clave, "values.xml"),
+            "<values><value name=\"\" type=\"string\">" + ruta + "</value></values>");
+        return ruta;
+    }
+
+    Process Lanzar(params string[] args)
+    {
+        ProcessStartInfo inicio = new ProcessStartInfo("mono", "Programa.exe " + string.Join(" ", args));
+        inicio.UseShellExecute = false;
+        inicio.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        inicio.EnvironmentVariables["HOME"] = home;
+        inicio.EnvironmentVariables["MONO_REGISTRY_PATH"] = maquina;
+        inicio.EnvironmentVariables.Remove("XDG_DATA_HOME");
+        return Process.Start(inicio);
+    }
+
+    // Runs the launcher to its end and returns the arguments that the stand-in at navegador got.
+    string[] Jugar(string navegador, params string[] args)
+    {
+        Lanzar(args).WaitForExit();
+        for (int i = 0; i < 200 && !File.Exists(navegador + ".args"); i++) Thread.Sleep(100);
+        string[] recibido = File.ReadAllLines(navegador + ".args");
+        File.Delete(navegador + ".args");
+        return recibido;
+    }
+
+    [Fact]
+    public void IniciaElJuego()
+    {
+        string perfil = Path.Combine(home, ".local/share/PRILEVIK-Nuevo/navegador");
+        Assert.Equal(new[] {
+            "--app=https://juegos.example/juego-nuevo/?pc=1", "--user-data-dir=" + perfil,
+            "--window-size=1366,800", "--no-first-run", "--no-default-browser-check", "--disable-sync",
+            "--disable-features=Translate,msEdgeSidebarV2,msHubApps", "--hide-crash-restore-bubble" },
+            Jugar(Registrar(Usuario, "chrome.exe")));
+        Assert.True(Directory.Exists(perfil));
+    }
+}
