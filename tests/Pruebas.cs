@@ -48,7 +48,7 @@ public class Pruebas
     // Runs the launcher to its end and returns the arguments that the stand-in at navegador got.
     string[] Jugar(string navegador, params string[] args)
     {
-        Assert.True(Lanzar(args).WaitForExit(20000));
+        Termina(Lanzar(args));
         for (int i = 0; i < 200 && !File.Exists(navegador + ".args"); i++) Thread.Sleep(100);
         string[] recibido = File.ReadAllLines(navegador + ".args");
         File.Delete(navegador + ".args");
@@ -121,6 +121,12 @@ public class Pruebas
         Assert.NotEqual("", ventana);
         Assert.False(lanzador.HasExited);
         Process.Start("xdotool", "key --window " + ventana + " Return").WaitForExit();
+        Termina(lanzador);
+    }
+
+    // Checks that the launcher ends; one that doesn't is ended by its id, so it leaves no window.
+    static void Termina(Process lanzador)
+    {
         bool termina = lanzador.WaitForExit(20000);
         if (!termina) lanzador.Kill();
         Assert.True(termina);
