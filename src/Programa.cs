@@ -69,15 +69,15 @@ static class Programa
     /// </summary>
     static string Buscar()
     {
-        string[] ejes = { "msedge.exe", "chrome.exe" };
-        foreach (string eje in ejes)
+        string[] ejecutables = { "msedge.exe", "chrome.exe" };
+        foreach (string ejecutable in ejecutables)
         {
             // Order matters: Edge is tried before Chrome, and the machine-wide registry before the
             // per-user one; the first existing file wins.
             foreach (RegistryKey baseReg in new RegistryKey[] { Registry.LocalMachine, Registry.CurrentUser })
             {
                 using (RegistryKey clave = baseReg.OpenSubKey(
-                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\" + eje))
+                    @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\" + ejecutable))
                 {
                     // The key's default value holds the executable's full path; a missing key
                     // means no entry in that hive.
@@ -96,7 +96,7 @@ static class Programa
             };
             foreach (string carpeta in carpetas)
             {
-                string candidato = eje == "msedge.exe"
+                string candidato = ejecutable == "msedge.exe"
                     ? Path.Combine(carpeta, @"Microsoft\Edge\Application\msedge.exe")
                     : Path.Combine(carpeta, @"Google\Chrome\Application\chrome.exe");
                 if (File.Exists(candidato)) return candidato;

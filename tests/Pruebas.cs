@@ -21,13 +21,13 @@ public class Pruebas
     }
 
     // Writes a stand-in browser that records its arguments in <its path>.args, and registers it
-    // for eje under the hive folder colmena; modo "-x" leaves it a file that can't be run.
-    string Registrar(string colmena, string eje, string modo = "+x")
+    // for ejecutable under the hive folder colmena; modo "-x" leaves it a file that can't be run.
+    string Registrar(string colmena, string ejecutable, string modo = "+x")
     {
         string ruta = Path.Combine(home, Path.GetRandomFileName());
         File.WriteAllText(ruta, "#!/bin/sh\nprintf '%s\\n' \"$@\" > \"$0.tmp\" && mv \"$0.tmp\" \"$0.args\"\n");
         Process.Start("chmod", modo + " " + ruta).WaitForExit();
-        string clave = Path.Combine(colmena, "software/microsoft/windows/currentversion/app paths/" + eje);
+        string clave = Path.Combine(colmena, "software/microsoft/windows/currentversion/app paths/" + ejecutable);
         Directory.CreateDirectory(clave);
         File.WriteAllText(Path.Combine(clave, "values.xml"),
             "<values><value name=\"\" type=\"string\">" + ruta + "</value></values>");
